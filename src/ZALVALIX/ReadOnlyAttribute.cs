@@ -1,0 +1,11 @@
+using System;
+
+namespace ZALVALIX
+{
+    /// <summary>
+    /// Shows a serialized field in the inspector without letting it be edited.
+    /// </summary>
+    public class ReadOnlyAttribute : Attribute
+    {
+    }
+}

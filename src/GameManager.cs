@@ -99,7 +99,7 @@ public class GameManager : Singleton<GameManager>
         {
             // Adds at least one colour, so the list reaches index level. For example, with level 3
             // and 3 saved colours, one colour is added and index 3 becomes valid.
-            var n = (level - UI.Data.instance.colorDatas.Count).clamp(1, int.MaxValue);
+            var n = (level - UI.Data.instance.colorDatas.Count + 1).clamp(1, int.MaxValue);
 
             for (int i = 0; i < n; i++)
             {

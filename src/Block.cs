@@ -121,7 +121,7 @@ public class Block : MonoBehaviour
     {
         splat = !splat;
 
-        if (Application.isPlaying) GameManager.instance.splatCount--;
+        if (Application.isPlaying) GameManager.instance.splatCount += splat ? -1 : 1;
     }
 
     public void TrySplat()

@@ -107,8 +107,8 @@ public class UI : Singleton<UI>
 
         deathCount++;
 
-        // Reading rewardedVideo assumes StartApp created it; it stays null when ads are removed.
-        var reviveable = Monetization.isInterstitialAvaiable || ZALVALIX.StartApp.instance.rewardedVideo.IsReady();
+        // StartApp's rewardedVideo stays null when ads are removed.
+        var reviveable = Monetization.isInterstitialAvaiable || (ZALVALIX.StartApp.instance.rewardedVideo?.IsReady() ?? false);
 
         nonReviveGroup.SetActive(!reviveable);
         reviveGroup.SetActive(reviveable);

@@ -187,9 +187,15 @@ public class GameTests : IDisposable
         Assert.Contains("[startapp] return ads off", said);
         Assert.False(UI.instance.adsBtn.activeSelf || UI.instance.restoreBtn.activeSelf);
 
-        Restart();
+        var host = Restart();
         Assert.DoesNotContain("[admob] banner at", Said());
         Assert.Null(ZALVALIX.StartApp.instance.rewardedVideo);
+
+        // With no interstitial from the first network either, the round still ends without a revive.
+        typeof(Monetization).GetField("interstitial", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Monetization.instance, new GoogleMobileAds.Api.InterstitialAd());
+        host.Command("wait 61");
+        Assert.Contains("open [gameover other]", host.Status());
+        Assert.Equal("9", UI.instance.continueCounter.text);
     }
 
     [Fact]

@@ -76,8 +76,6 @@ namespace ZALVALIX
         {
             if (status)
             {
-                var current = System.DateTime.Now;
-
                 // Pending reminders are cleared before a new one is scheduled, so only one is ever
                 // queued.
                 NotificationManager.CancelAll();

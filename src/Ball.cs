@@ -70,7 +70,7 @@ public class Ball : MonoBehaviour
     /// </summary>
     void EditorMove()
     {
-        if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(0))
+        if (Input.GetMouseButtonDown(0))
             lastPos = Vector3.zero;
 
         if (Input.GetMouseButton(0))
